@@ -7,7 +7,6 @@ using System.Xml;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Interop.Common;
 using Autodesk.AutoCAD.Interop;
-using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;

@@ -6,15 +6,12 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Windows;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Resources;
 using System.Windows.Media.Imaging;
 using System.Diagnostics;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
-using ThoughtWorks.QRCode.Codec.Util;
 using Autodesk.AutoCAD.Geometry;
 
 namespace syteria
@@ -29,15 +26,15 @@ namespace syteria
         public void fentu()
         {
             GlobalV.ucId = "";
-            // The time is taken before the modal Form2, so Form3 receives the moment the command
-            // started, including time spent in Form2.
+            // The time is taken before the modal licence dialog, so the split dialog receives the
+            // moment the command started, including time spent in the licence dialog.
             DateTime sdate = DateTime.Now;
-            Form2 f1 = new Form2();
+            FormAdvertise f1 = new FormAdvertise(Main.GetStartDate());
             f1.ShowDialog();
-            // Form3 opens only if Form2 left GlobalV.getPermission true.
+            // The split dialog opens only if the licence dialog left GlobalV.getPermission true.
             if (GlobalV.getPermission)
             {
-                Form3 f3 = new Form3(sdate);
+                Form1 f3 = new Form1(sdate);
                 f3.Show();
             }
             // The flag is reset on every run, so permission never carries over to the next use of
@@ -101,7 +98,7 @@ namespace syteria
         [CommandMethod("imehelp")]
         public void imehelp()
         {
-            if (File.Exists(GlobalV.filePath))
+            if (Directory.Exists(GlobalV.filePath))
             {
                 Process.Start(GlobalV.filePath);
             }
@@ -109,7 +106,7 @@ namespace syteria
         [CommandMethod("imeabout", CommandFlags.NoHistory)]
         public void showabout()
         {
-            FormAbout f = new FormAbout();
+            FormAdvertise f = new FormAdvertise(Main.GetStartDate());
             f.ShowDialog();
         }
         /// <summary>

@@ -68,9 +68,26 @@ namespace syteria
         private RadioButton radioLines;
         private RadioButton radioSplines;
 
+        /// <summary>
+        /// The moment the syteriaSepDwg command started; the usage log gets the seconds since then.
+        /// </summary>
+        DateTime startTime;
+
         public Form1()
         {
             InitializeComponent();
+        }
+
+        public Form1(DateTime sdate)
+            : this()
+        {
+            this.startTime = sdate;
+            this.FormClosed += new FormClosedEventHandler(this.LogUsage_FormClosed);
+        }
+
+        private void LogUsage_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            new netInterfcae().sendLogTime((int)DateTime.Now.Subtract(this.startTime).TotalSeconds);
         }
 
         private void CloseButton_Click(object sender, EventArgs e)

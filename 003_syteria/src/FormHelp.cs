@@ -20,9 +20,7 @@ namespace syteria
 
         private void FormControl_Load(object sender, EventArgs e)
         {
-            // folderPath is joined to the file name without a separator, so it must already end
-            // with one.
-            yesAgainFaker = GlobalV.folderPath;
+            yesAgainFaker = GlobalV.folderPath + "\\";
             // FromFile throws if the file is missing, and it keeps the file locked while the image
             // is in use.
             this.pbIns.Image = System.Drawing.Image.FromFile(yesAgainFaker + "helpb.png");

@@ -3,20 +3,14 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.Interop;
-using syteria.syteriago.InterFaceTradition.entity;
 using Autodesk.AutoCAD.Interop.Common;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Xml;
 using System.IO;
 using System.Threading;
-using syteria.syteriagonetModel.entity;
-using syteria.util;
 using System.Reflection;
-using syteria.check;
-using syteria.entity;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 using System.Drawing.Imaging;
 
 namespace syteria

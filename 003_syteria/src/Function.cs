@@ -8,11 +8,11 @@ using System.IO;
 namespace syteria
 {
     /// <summary>
-    /// Title-block values are held as strings. PMin and PMax hold two corner points.
+    /// Title-block values are held as strings. pmin and pmax hold two corner points.
     /// </summary>
     public class drawingInfo
     {
-        public int Id
+        public int dID
         {
             get;
             set;
@@ -57,12 +57,12 @@ namespace syteria
             get;
             set;
         }
-        public Autodesk.AutoCAD.Geometry.Point3d PMin
+        public Autodesk.AutoCAD.Geometry.Point3d pmin
         {
             get;
             set;
         }
-        public Autodesk.AutoCAD.Geometry.Point3d PMax
+        public Autodesk.AutoCAD.Geometry.Point3d pmax
         {
             get;
             set;
@@ -115,24 +115,24 @@ namespace syteria
     }
     public class RecPolyline
     {
-        public Autodesk.AutoCAD.Geometry.Point3d PMin
+        public Autodesk.AutoCAD.Geometry.Point3d pmin
         {
             get;
             set;
         }
-        public Autodesk.AutoCAD.Geometry.Point3d PMax
+        public Autodesk.AutoCAD.Geometry.Point3d pmax
         {
             get;
             set;
         }
     }
-    public static class CoordinateExtensions
+    public static class CoordinateConverter
     {
         /// <summary>
         /// This needs an open active document. The inverse of the current UCS matrix maps world
         /// coordinates into the user system.
         /// </summary>
-        public static Autodesk.AutoCAD.Geometry.Point3d ToUcs(this Point3d point) //从一般坐标转用户坐标
+        public static Autodesk.AutoCAD.Geometry.Point3d Wcs2Ucs(this Point3d point) //从一般坐标转用户坐标
         {
             var editor = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
             return point.TransformBy(editor.CurrentUserCoordinateSystem.Inverse());

@@ -107,7 +107,7 @@ namespace syteria
                 }
             }
         }
-        private string GetStartDate()
+        internal static string GetStartDate()
         {
             Microsoft.Win32.RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IME\SYTERIA", true);
             if (key == null)

@@ -74,7 +74,7 @@ namespace syteria
                             {
                                 double pw = 0.0;
                                 double ph = 0.0;
-                                if (IsRectangleCurve(line, out pw, out ph))
+                                if (judgeShape(line, out pw, out ph))
                                 {
                                     list.Add(line);
                                 }
@@ -337,7 +337,7 @@ namespace syteria
                     // read.
                     if (fpath.Trim().Length > 0 & drawings.Count > 0)
                     {
-                        CreateCSVFile(fpath, drawings);
+                        saveDrawingList(fpath, drawings);
                     }
 
                     string message = "A1: " + paperA1Cnt + "\nA2: " + paperA2Cnt + "\nA3: " + paperA3Cnt + "\nA4: " + paperA4Cnt + "\nA5: " + paperA5Cnt + "\n전체: " + totalCnt + "\n";

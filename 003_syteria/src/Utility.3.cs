@@ -62,7 +62,7 @@ namespace syteria
                         if (polyLine.Closed && polyLine.NumberOfVertices == 4)
                         {
                             double w = 0, h = 0;
-                            if (GetPolyLineRectangleInfo(polyLine, out w, out h))
+                            if (judgeShape(polyLine, out w, out h))
                             {
                                 closePolyLines.Add(polyLine);
                             }
@@ -347,7 +347,7 @@ namespace syteria
                     pm.Stop();
                     if (fpath.Trim().Length > 0 & drawings.Count > 0)
                     {
-                        writeData(fpath, drawings);
+                        saveDrawingListWithCustomers(fpath, drawings);
                     }
                     string result1 = "A0:" + a0 + ",A1:" + a1 + ",A2:" + a2 + ",A3:" + a3 + ",A4竖:" + a4s + ",共" + total + "个图纸尺寸";
                     ed.WriteMessage(result1);

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.PlottingServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Interop;
@@ -487,7 +485,7 @@ namespace syteria
                     // block was read.
                     if (fpath.Trim().Length > 0 & drawings.Count > 0)
                     {
-                        writeExcel(fpath, drawings);
+                        saveDrawingList(fpath, drawings);
                     }
                     string message = "A1共有" + s1 + "张," + "A2共有" + s841 + "张," + "A3共有" + s594 + "张," + "A4共有" + s420 + "张," + "A4L共有" + s297 + "张," + "总共有" + twospan + "张";
                     edt.WriteMessage(message);

@@ -417,13 +417,12 @@ namespace syteria
 
                                     acadApp.ZoomWindow(miniMum2dP2, maxiMum2dP2);
 
-                                    TypedValue[] values = new TypedValue[] { new TypedValue(0, "LINE") };
+                                    TypedValue[] values = new TypedValue[] { new TypedValue(0, "TEXT,MTEXT") };
                                     SelectionFilter filter = new SelectionFilter(values);
 
                                     bool hsdHas = false;
-                                    // The crossing window here is filtered to LINE entities.
-                                    // Whatever it returns is then tested for MText and DBText, and
-                                    // only those add text.
+                                    // The crossing window here is filtered to text entities, and
+                                    // MText and DBText each add their text.
                                     if ((psr = ed.SelectCrossingWindow(CoordinateConverter.Wcs2Ucs(startP), CoordinateConverter.Wcs2Ucs(endP), filter)).Status == PromptStatus.OK)
                                     {
                                         foreach (ObjectId _id in psr.Value.GetObjectIds())
@@ -556,7 +555,7 @@ namespace syteria
                     // was exported. The single & evaluates both sides, which is harmless here.
                     if (fpath.Trim().Length > 0 & _titleList.Count > 0)
                     {
-                        generateExcel(fpath, _titleList);
+                        saveDrawingListWithCustomers(fpath, _titleList);
                     }
 
                     // The summary reports the counts for A0 through A4 and the total. Frames of

@@ -10,8 +10,6 @@ using Autodesk.AutoCAD.Interop.Common;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Colors;
-using Autodesk.AutoCAD.Windows;
   
 
 
@@ -33,7 +31,6 @@ using System.Windows;
 
 
 
-using  Autodesk.AutoCAD.Windows;
 using OfficeOpenXml;
 
 using System.Windows.Ink;
@@ -203,7 +200,7 @@ namespace syteria
                                 drawingInfo d300 = new drawingInfo();
                                 // Ids count only frames that reached lsd, so they stay
                                 // consecutive, 1, 2, 3, even when some frames had no title block.
-                                d300.Id = lsd.Count + 1;
+                                d300.dID = lsd.Count + 1;
                                 d300.dSize = blknamePapers[w];
                                 // Stays 1:1 unless a scale attribute is found.
                                 d300.dscale = "1:1";
@@ -219,11 +216,11 @@ namespace syteria
                                 app.ZoomWindow(xyz1, xyz2);
 
 
-                                d300.PMin = mainDwgRef.GeometricExtents.MinPoint;
-                                d300.PMax = mainDwgRef.GeometricExtents.MaxPoint;
-                                Point3d pt0 = d300.PMax;
-                                double dsLong = pt0.X - d300.PMin.X; //图形横向长度
-                                double dsTall = d300.PMax.Y - d300.PMin.Y; //图形纵向长度
+                                d300.pmin = mainDwgRef.GeometricExtents.MinPoint;
+                                d300.pmax = mainDwgRef.GeometricExtents.MaxPoint;
+                                Point3d pt0 = d300.pmax;
+                                double dsLong = pt0.X - d300.pmin.X; //图形横向长度
+                                double dsTall = d300.pmax.Y - d300.pmin.Y; //图形纵向长度
                                 if ((dsLong < dsTall))
                                 {
                                     huanxiang = false;
@@ -425,7 +422,7 @@ namespace syteria
                         // title block was read. fpath must not be null.
                         if (fpath.Trim().Length > 0 & lsd.Count > 0)
                         {
-                            ExportDrawingListDetailed(fpath, lsd);
+                            saveDrawingListWithCustomers(fpath, lsd);
                         }
                     }
                     // Reached whether or not any inserts were found; everything here was opened

@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using SyteRiaPluginR17.SyteRiaPlugin.Helpers;
-using SyteRiaPluginR17.SyteRiaPlugin.Utilities;
 
 namespace RasterImageJigs
 {
@@ -18,6 +17,16 @@ namespace RasterImageJigs
         Matrix3d ucs;
         Autodesk.AutoCAD.Geometry.Point3d basePoint;
         Autodesk.AutoCAD.Geometry.Point3d cornerPoint;
+
+        /// <summary>
+        /// Starts a new raster image of the given image definition, to be sized from basePoint.
+        /// </summary>
+        public RasterImageJig(ObjectId defId, Matrix3d ucs, Autodesk.AutoCAD.Geometry.Point3d basePoint)
+            : base(new RasterImage { ImageDefId = defId })
+        {
+            this.ucs = ucs;
+            this.basePoint = basePoint;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override Autodesk.AutoCAD.EditorInput.SamplerStatus Sampler(Autodesk.AutoCAD.EditorInput.JigPrompts prompts)
