@@ -20,7 +20,7 @@ namespace syteria
 
         private void FormControl_Load(object sender, EventArgs e)
         {
-            yesAgainFaker = GlobalV.folderPath + "\\";
+            yesAgainFaker = GlobalV.folderPath + System.IO.Path.DirectorySeparatorChar;
             // FromFile throws if the file is missing, and it keeps the file locked while the image
             // is in use.
             this.pbIns.Image = System.Drawing.Image.FromFile(yesAgainFaker + "helpb.png");

@@ -58,14 +58,17 @@ namespace syteria.Tests
         public static void WhenOpen(Func<Form, bool> fits, Action<Form> act)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            Form seen = null;
             timer.Tick += (s, e) =>
             {
+                // Acts on the second tick that sees the form, once its dialog loop runs.
                 Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && fits(f));
-                if (form != null)
+                if (form != null && form == seen)
                 {
                     timer.Stop();
                     act(form);
                 }
+                seen = form;
             };
             timer.Start();
         }
@@ -133,6 +136,10 @@ namespace syteria.Tests
 
         public void Dispose()
         {
+            Ui.Run(() =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray()) form.Close();
+            });
             Session.Reset();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
