@@ -143,6 +143,8 @@ namespace syteria.Tests
                     Ui.Get<Button>(form, "buttonPickA3").PerformClick();
                     cad.Answers.Enqueue("500.5,100");
                     Ui.Get<Button>(form, "buttonPickA4").PerformClick();
+                    cad.Answers.Enqueue("1000.5,100");
+                    Ui.Get<Button>(form, "buttonPickA1").PerformClick();
                     cad.Answers.Enqueue("");
                     Ui.Get<Button>(form, "buttonPickA1").PerformClick();
                     status = new[] { "labelA3Status", "labelA4Status", "labelA1Status" }.Select(n => Ui.Get<Label>(form, n).Text).ToArray();
