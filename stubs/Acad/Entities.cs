@@ -200,7 +200,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Position = Map(from.Position, s, m);
             Height = from.Height * Math.Abs(s.Y);
             TextString = from.TextString;
-            Visible = from.Visible;
         }
 
         internal override Entity CopyCore(Scale3d s, Vector3d m)

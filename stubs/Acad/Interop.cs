@@ -16,22 +16,19 @@ namespace Autodesk.AutoCAD.Interop
 
         AcadApplication() { Reset(); }
 
-        internal object[] LastZoom { get; private set; }
-
         public AcadDocuments Documents { get; } = new AcadDocuments();
         public AcadMenuGroups MenuGroups { get; private set; }
         public AcadMenuBar MenuBar { get; private set; }
 
         public AcadDocument ActiveDocument => AcadDocument.Of(AppServices.Application.DocumentManager.MdiActiveDocument);
 
-        public void ZoomWindow(object LowerLeft, object UpperRight) { LastZoom = new[] { LowerLeft, UpperRight }; }
-        public void ZoomExtents() { LastZoom = null; }
+        public void ZoomWindow(object LowerLeft, object UpperRight) { }
+        public void ZoomExtents() { }
 
         internal void Reset()
         {
             MenuGroups = new AcadMenuGroups();
             MenuBar = new AcadMenuBar();
-            LastZoom = null;
         }
     }
 
@@ -45,8 +42,6 @@ namespace Autodesk.AutoCAD.Interop
 
     public class AcadDocument
     {
-        readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-
         AcadDocument(AppServices.Document document)
         {
             Document = document;
@@ -67,7 +62,7 @@ namespace Autodesk.AutoCAD.Interop
         public AcadLayout ActiveLayout { get; }
         public AcadPlot Plot { get; }
 
-        public void SetVariable(string Name, object Value) { variables[Name] = Value; }
+        public void SetVariable(string Name, object Value) { }
 
         /// <summary>Closes without saving; the previously active document becomes active again.</summary>
         public void Close(object SaveChanges = null, object FileName = null)
@@ -94,12 +89,17 @@ namespace Autodesk.AutoCAD.Interop
         public bool QuietErrorMode { get; set; }
         public int NumberOfCopies { get; set; } = 1;
 
+        /// <summary>The device named in the call, else the layout's.</summary>
+        string Device(object plotConfig)
+        {
+            var device = plotConfig as string;
+            return string.IsNullOrEmpty(device) ? document.ActiveLayout.ConfigName : device;
+        }
+
         string Header(object plotConfig)
         {
             var layout = document.ActiveLayout;
-            var device = plotConfig as string;
-            if (string.IsNullOrEmpty(device)) device = layout.ConfigName;
-            return string.Join("\t", "PLOT", device, layout.CanonicalMediaName, layout.PlotRotation.ToString(),
+            return string.Join("\t", "PLOT", Device(plotConfig), layout.CanonicalMediaName, layout.PlotRotation.ToString(),
                                NumberOfCopies.ToString(), document.FullName);
         }
 
@@ -114,8 +114,7 @@ namespace Autodesk.AutoCAD.Interop
         public bool PlotToDevice(object plotConfig = null)
         {
             Session.Spool.Add(Header(plotConfig));
-            var device = plotConfig as string;
-            CommandLine.WriteLine("Plotted to " + (string.IsNullOrEmpty(device) ? document.ActiveLayout.ConfigName : device));
+            CommandLine.WriteLine("Plotted to " + Device(plotConfig));
             return true;
         }
     }
