@@ -238,10 +238,11 @@ namespace syteria
                         case 'T':
                         case 'W':
                         {
+                                // A format code runs to its ';', and it is dropped with its value.
                                 do
                                 {
 
-                                } while (stack.Pop() != "{");
+                                } while (stack.Pop() != ";");
                                 break;
                         }
                         // Escaped characters and \U codes pass through unchanged and are reduced
