@@ -220,7 +220,9 @@ namespace Autodesk.AutoCAD.Interop.Common
         public string StyleSheet { get; set; } = "";
 
         public string[] GetPlotDeviceNames() => (string[])devices.Clone();
-        public string[] GetCanonicalMediaNames() => ConfigName == "None" ? new string[0] : (string[])media.Clone();
+        /// <summary>None has no media; the JPG device has all but A3.</summary>
+        public string[] GetCanonicalMediaNames() =>
+            ConfigName == "None" ? new string[0] : media.Where(m => ConfigName != "PublishToWeb JPG.pc3" || !m.Contains("_A3_")).ToArray();
         public void RefreshPlotDeviceInfo() { }
     }
 }

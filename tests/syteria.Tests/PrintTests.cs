@@ -302,25 +302,5 @@ namespace syteria.Tests
                 return result == null ? null : result.Text;
             }
         }
-
-        /// <summary>A per-user file under ApplicationData, written for one test and deleted after it.</summary>
-        sealed class UserFile : IDisposable
-        {
-            readonly string path;
-
-            public UserFile(string text, params string[] parts)
-            {
-                path = Path.Combine(new[] { Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) }.Concat(parts).ToArray());
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, text);
-            }
-
-            public string Text { get { return File.ReadAllText(path); } }
-
-            public void Dispose()
-            {
-                File.Delete(path);
-            }
-        }
     }
 }
