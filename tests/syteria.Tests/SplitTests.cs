@@ -41,7 +41,7 @@ namespace syteria.Tests
             return message;
         }
 
-        static object[][] Rows(string xlsx, int columns)
+        internal static object[][] Rows(string xlsx, int columns)
         {
             using (ExcelPackage package = new ExcelPackage(new FileInfo(xlsx)))
             {
@@ -51,7 +51,7 @@ namespace syteria.Tests
             }
         }
 
-        static string[] Files(string folder)
+        internal static string[] Files(string folder)
         {
             return Directory.GetFiles(folder, "*.dwg").Select(Path.GetFileName).OrderBy(n => n).ToArray();
         }
