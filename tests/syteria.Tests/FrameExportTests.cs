@@ -34,7 +34,7 @@ namespace syteria.Tests
                 "INSERT 幅面框(A2幅面框) 2000 0 1 1",
                 "INSERT 幅面框(A3幅面框) 3000 0 1 1"))
             {
-                string output = Directory.CreateDirectory(Path.Combine(cad.Folder, "out")).FullName;
+                string output = cad.NewFolder("out");
                 string list = Path.Combine(cad.Folder, "list.xlsx");
                 // The padded tag maps as stored, and only a mapped tag reaches the built-in names (图名 does not).
                 SortedList<string, string> map = new SortedList<string, string>
@@ -68,8 +68,8 @@ namespace syteria.Tests
                 "INSERT 图框 2000 0 1 1", "INSERT 1#_测室 2310 10 1 1", "ATTRIB 图号 E-03 2315 30 3.5",
                 "INSERT A4框 3000 0 1 1"))
             {
-                string split = Directory.CreateDirectory(Path.Combine(cad.Folder, "split")).FullName;
-                string output = Directory.CreateDirectory(Path.Combine(cad.Folder, "out")).FullName;
+                string split = cad.NewFolder("split");
+                string output = cad.NewFolder("out");
                 string list = Path.Combine(cad.Folder, "list.xlsx");
                 List<drawingInfo> lsd;
                 Utility.syterias("", false, Definition("图框"), ObjectId.Null, ObjectId.Null, Definition("A3框"), ObjectId.Null,

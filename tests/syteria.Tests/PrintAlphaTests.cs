@@ -20,7 +20,7 @@ namespace syteria.Tests
         {
             using (Cad cad = new Cad())
             {
-                string output = Out(cad), shown = null;
+                string output = cad.NewFolder("out"), shown = null;
                 foreach (string device in new[] { Pdf, Png, Jpg })
                 {
                     string sheet = Cad.Drawing(cad.Folder, "s1.dwg", Wide);
@@ -55,7 +55,7 @@ namespace syteria.Tests
             using (Cad cad = new Cad())
             {
                 string sheet = Cad.Drawing(cad.Folder, "s1.dwg", Wide);
-                using (UserFile log = new UserFile(Log(Pdf, A4, "垂直", "1", Out(cad), Status("Sheet 1", "s1.dwg", "B12", cad.Folder)), "ime", "printing-log.dat"))
+                using (UserFile log = new UserFile(Log(Pdf, A4, "垂直", "1", cad.NewFolder("out"), Status("Sheet 1", "s1.dwg", "B12", cad.Folder)), "ime", "printing-log.dat"))
                 {
                     Show(form =>
                     {
@@ -103,7 +103,7 @@ namespace syteria.Tests
         {
             using (Cad cad = new Cad())
             {
-                string output = Out(cad);
+                string output = cad.NewFolder("out");
                 foreach (string device in new[] { Pdf, Jpg })
                 {
                     Cad.Drawing(cad.Folder, "w.dwg", Wide);
@@ -131,11 +131,6 @@ namespace syteria.Tests
                 form.Show();
                 act(form);
             });
-        }
-
-        static string Out(Cad cad)
-        {
-            return Directory.CreateDirectory(Path.Combine(cad.Folder, "out")).FullName;
         }
 
         /// <summary>Every column of the list: number, name, status, file, title, folder.</summary>

@@ -38,7 +38,7 @@ namespace syteria.Tests
         {
             using (Cad cad = new Cad())
             {
-                string dw = Folder(cad, "dw"), pdf = Folder(cad, "pdf");
+                string dw = cad.NewFolder("dw"), pdf = cad.NewFolder("pdf");
                 string sheet = Cad.Drawing(dw, "s1.dwg", "INSERT A3框 0 0 1 1");
                 using (UserFile config = new UserFile(Config(Pdf, A3, "yes", "3", pdf, Row("Sheet 1", "s1.dwg", "R1", dw), Row("Sheet 2", "gone.dwg", "R2", dw)), "SyteRia", "Config.xml"))
                 {
@@ -80,7 +80,7 @@ namespace syteria.Tests
         {
             using (Cad cad = new Cad())
             {
-                string dw = Folder(cad, "dw");
+                string dw = cad.NewFolder("dw");
                 string sheet = Cad.Drawing(dw, "s1.dwg", "INSERT A3框 0 0 1 1");
                 using (new UserFile(Config(Pdf, A3, "no", "1", "", Row("Sheet 1", "s1.dwg", "R1", dw)), "SyteRia", "Config.xml"))
                 {
@@ -111,7 +111,7 @@ namespace syteria.Tests
         {
             using (Cad cad = new Cad())
             {
-                string dw = Folder(cad, "dw"), bmp = Folder(cad, "bmp");
+                string dw = cad.NewFolder("dw"), bmp = cad.NewFolder("bmp");
                 File.AppendAllText(Cad.Drawing(dw, "d1.dwg", "INSERT A3框 10 0 5 5"), "IMAGEDEF\tiame_img0\told.bmp\n");
                 LinkQrCode(dw, "d1");
                 using (new UserFile(PrintList(dw, Item("I-1", "d1.dwg", "Pump", "QR-0001"), Item("I-2", "gone.dwg", "Valve", "QR-0002")), "IaMe_PrintConfig.xml"))
@@ -149,7 +149,7 @@ namespace syteria.Tests
         {
             using (Cad cad = new Cad())
             {
-                string dw = Folder(cad, "dw");
+                string dw = cad.NewFolder("dw");
                 Cad.Drawing(dw, "d1.dwg", "INSERT A3框 0 0 1 1");
                 LinkQrCode(dw, "d1");
                 string qr = "泵 P-101/A 图号 0001";
@@ -258,11 +258,6 @@ namespace syteria.Tests
         static void LinkQrCode(string folder, string drawing)
         {
             Assert.Equal(0, symlink(Path.Combine(folder, drawing + "_QrCode.Bmp"), folder + "\\" + drawing + "_QrCode.Bmp"));
-        }
-
-        static string Folder(Cad cad, string name)
-        {
-            return Directory.CreateDirectory(Path.Combine(cad.Folder, name)).FullName;
         }
 
         static string Rows(ListView list)

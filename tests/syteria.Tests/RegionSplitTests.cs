@@ -25,8 +25,8 @@ namespace syteria.Tests
         /// </summary>
         static (string[] sized, string[] named, string first) Split(Cad cad, Action<string, string, bool, List<recText>> split, List<recText> regions, List<recText> naming, string list)
         {
-            string sized = Directory.CreateDirectory(Path.Combine(cad.Folder, "sized")).FullName;
-            string named = Directory.CreateDirectory(Path.Combine(cad.Folder, "named")).FullName;
+            string sized = cad.NewFolder("sized");
+            string named = cad.NewFolder("named");
             Ui.Run(() => split(list, sized, false, regions));
             Ui.Run(() => split("", named, true, naming));
             string[] files = SplitTests.Files(sized);

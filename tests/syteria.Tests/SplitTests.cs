@@ -96,7 +96,7 @@ namespace syteria.Tests
                 "INSERT 1#_测室 730 10 1 1", "ATTRIB 图号 SY-002 735 30 3.5", "ATTRIB 简称___ 盖 735 15 3.5",
                 "INSERT A2图例 1000 0 1 1"))
             {
-                string output = Directory.CreateDirectory(Path.Combine(cad.Folder, "out")).FullName;
+                string output = cad.NewFolder("out");
                 string template = Path.Combine(Path.GetDirectoryName(typeof(Form1).Assembly.Location), "template.xlsx");
                 byte[] before = File.ReadAllBytes(template);
                 string list = Path.Combine(cad.Folder, "list.xlsx");
@@ -123,7 +123,7 @@ namespace syteria.Tests
             // An A3 frame at scale 2, a portrait A4 frame, and an A3 frame whose text sticks out.
             using (Cad cad = new Cad("INSERT A3框 0 0 2 2", "INSERT A4框 1000 0 1 1", "INSERT A3注 2000 0 1 1"))
             {
-                string output = Directory.CreateDirectory(Path.Combine(cad.Folder, "out")).FullName;
+                string output = cad.NewFolder("out");
                 Split("radioAutoFrame", output, "");
                 Assert.Equal(new[] { "plan_A3_1.dwg", "plan_A3_2.dwg", "plan_A4_1.dwg" }, Files(output));
                 Assert.Contains("A3注", File.ReadAllText(Path.Combine(output, "plan_A3_2.dwg")));
@@ -135,7 +135,7 @@ namespace syteria.Tests
         {
             using (Cad cad = new Cad("INSERT A3框 0 0 1 1", "INSERT A3框 500 0 1 1", "INSERT A4框 1000 0 1 1"))
             {
-                string output = Directory.CreateDirectory(Path.Combine(cad.Folder, "out")).FullName;
+                string output = cad.NewFolder("out");
                 string[] status = null;
                 Split("radioCustomFrame", output, "", form =>
                 {
@@ -185,7 +185,7 @@ namespace syteria.Tests
                 "ATTRIB 材料 Q345 255 20 3", "ATTRIB 重量 12kg 255 12 3",
                 "LINE 600 0 700 50"))
             {
-                string output = Directory.CreateDirectory(Path.Combine(cad.Folder, "out")).FullName;
+                string output = cad.NewFolder("out");
                 string list = Path.Combine(cad.Folder, "list.xlsx");
                 Split("radioLines", output, list);
                 Assert.Equal(new[] { "plan-A4-1.dwg" }, Files(output));

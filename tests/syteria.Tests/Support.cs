@@ -117,6 +117,12 @@ namespace syteria.Tests
 
         public string Output { get { return output.ToString(); } }
 
+        /// <summary>Creates a folder of that name in the test's folder and gives its path.</summary>
+        public string NewFolder(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(Folder, name)).FullName;
+        }
+
         /// <summary>Writes a stand-in drawing: the frame blocks below, then the given lines.</summary>
         public static string Drawing(string folder, string name, params string[] lines)
         {
