@@ -332,10 +332,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public string SourceFileName { get; set; }
 
+        /// <summary>Reads the image as the host does, as an image, through the same library that wrote it.</summary>
         public void Load()
         {
-            if (string.IsNullOrEmpty(SourceFileName) || !File.Exists(SourceFileName))
+            try
+            {
+                using (new System.Drawing.Bitmap(SourceFileName)) { }
+            }
+            catch (System.Exception)
+            {
                 throw new Runtime.Exception("eFileNotFound: " + SourceFileName);
+            }
         }
 
         public static ObjectId GetImageDictionary(Database database) => database.ImageDictionary?.ObjectId ?? ObjectId.Null;

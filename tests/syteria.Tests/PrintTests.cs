@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using AcadStandIn;
@@ -113,7 +112,6 @@ namespace syteria.Tests
             {
                 string dw = cad.NewFolder("dw"), bmp = cad.NewFolder("bmp");
                 File.AppendAllText(Cad.Drawing(dw, "d1.dwg", "INSERT A3框 10 0 5 5"), "IMAGEDEF\tiame_img0\told.bmp\n");
-                LinkQrCode(dw, "d1");
                 using (new UserFile(PrintList(dw, Item("I-1", "d1.dwg", "Pump", "QR-0001"), Item("I-2", "gone.dwg", "Valve", "QR-0002")), "IaMe_PrintConfig.xml"))
                 {
                     string shown = null;
@@ -151,7 +149,6 @@ namespace syteria.Tests
             {
                 string dw = cad.NewFolder("dw");
                 Cad.Drawing(dw, "d1.dwg", "INSERT A3框 0 0 1 1");
-                LinkQrCode(dw, "d1");
                 string qr = "泵 P-101/A 图号 0001";
                 using (new UserFile(PrintList(dw, Item("I-1", "d1.dwg", "Pump", qr)), "IaMe_PrintConfig.xml"))
                 {
@@ -166,7 +163,7 @@ namespace syteria.Tests
                         if (stamped == null)
                         {
                             stamped = Acad.Application.DocumentManager.MdiActiveDocument;
-                            decoded = Decode(Path.Combine(dw, "d1_QrCode.Bmp"));
+                            decoded = Decode(dw + "\\d1_QrCode.Bmp");
                         }
                         return answer();
                     };
@@ -245,19 +242,6 @@ namespace syteria.Tests
             };
             form.Shown += once;
             form.ShowDialog();
-        }
-
-        [DllImport("libc")]
-        static extern int symlink(string target, string link);
-
-        /// <summary>
-        /// Bitmap.Save hands its path to libgdiplus, which MONO_IOMAP does not reach: the plug-in's
-        /// "folder\name_QrCode.Bmp" would become a file of that name beside the folder. A link of that
-        /// name leads the image into the folder, where the host (through MONO_IOMAP) looks for it.
-        /// </summary>
-        static void LinkQrCode(string folder, string drawing)
-        {
-            Assert.Equal(0, symlink(Path.Combine(folder, drawing + "_QrCode.Bmp"), folder + "\\" + drawing + "_QrCode.Bmp"));
         }
 
         static string Rows(ListView list)
