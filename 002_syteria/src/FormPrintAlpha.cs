@@ -54,8 +54,7 @@ namespace syteria
                 }
 
                 // This raises SelectedIndexChanged before xmlpath is read, so the first paper list
-                // ignores the saved paper. The saved paper is applied when the loop below changes
-                // the index.
+                // ignores the saved paper. The list is filled again once xmlpath is read.
                 cbPlotDev.SelectedIndex = 0;
 
                 //显示打印配置数据
@@ -75,6 +74,7 @@ namespace syteria
                         // xmlpath holds the saved paper name, which cbPlotDev_SelectedIndexChanged
                         // uses to reselect it.
                         xmlpath = xNode.Attributes["cbPaper_item"].Value;
+                        cbPlotDev_SelectedIndexChanged(cbPlotDev, EventArgs.Empty);
                         if ((cbPlotDev_item != null) & (cbPlotDev_item != ""))
                         {
                             for (int i = 0; i < cbPlotDev.Items.Count; i++)
@@ -288,7 +288,7 @@ namespace syteria
             string ppath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
             // Any exception ends the loop, skips saving the settings and leaves the form open,
-            // with no message shown.
+            // with its message shown.
             try
             {
                 for (int i = 0; i < lvShowList.Items.Count; i++)
@@ -302,17 +302,21 @@ namespace syteria
                     {
                         Autodesk.AutoCAD.Interop.AcadDocument document = (Autodesk.AutoCAD.Interop.AcadDocument)acadApp.Documents.Open(fullfilename, true);
 
-                        if (Plotdocument(document, tbOutFilesPath.Text, plnum, lvItem.SubItems[4].Text) == true)
+                        bool plotted = Plotdocument(document, tbOutFilesPath.Text, plnum, lvItem.SubItems[4].Text);
+                        if (plotted == true)
                         {
                             lvItem.SubItems[2].Text = "已输出";
                         }
 
                         document.Close(false);
 
-                        // The source is deleted whether or not the plot succeeded. The document is
-                        // closed without saving first, so the file is no longer open when it is
-                        // deleted.
-                        File.Delete(fullfilename);
+                        // Only a plotted source is deleted; a failed one stays for another run. The
+                        // document is closed without saving first, so the file is no longer open
+                        // when it is deleted.
+                        if (plotted == true)
+                        {
+                            File.Delete(fullfilename);
+                        }
                     }
                 }
 
@@ -332,6 +336,8 @@ namespace syteria
                         xNode.Attributes["cbPlotDev_item"].Value = cbPlotDev.Items[cbPlotDev.SelectedIndex].ToString();
                         xNode.Attributes["copynum"].Value = tbNum.Text;
                         xNode.Attributes["sPath"].Value = tbOutFilesPath.Text;
+                        xNode.Attributes["cbPaper_item"].Value = cbPaperSize.Text;
+                        xNode.Attributes["radioButtonTiled"].Value = rbVertical.Checked ? rbVertical.Text : rbHorizontal.Text;
 
                         xdoc.Save(gpath);
                     }
@@ -346,8 +352,9 @@ namespace syteria
 
                 this.Close();
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 

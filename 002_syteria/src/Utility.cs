@@ -22,7 +22,7 @@ namespace syteria
             //设置加载配置文件
             string ss = Assembly.GetExecutingAssembly().Location;
             FileInfo assdir = new FileInfo(ss);
-            ss = assdir.Directory + "config.xml";
+            ss = assdir.Directory + "\\config.xml";
             XmlDocument doc1 = new XmlDocument();
             doc1.Load(ss);
             XmlNode root1 = doc1.SelectSingleNode("Drawings");
@@ -56,13 +56,13 @@ namespace syteria
                     List<Polyline> polylines = new List<Polyline>();
                     //遍历获取模型空间中的图框的范围
                     TypedValue[] tv = new TypedValue[1] {
-                        new TypedValue((int)DxfCode.Start,"<and")
+                        new TypedValue((int)DxfCode.Start,"LWPOLYLINE")
                     };
                     SelectionFilter sf = new SelectionFilter(tv);
                     PromptSelectionResult psr = ed.SelectAll(sf);
-                    // Every selected object is treated as a polyline. Only closed four-vertex ones
-                    // that pass IsFrame are kept as frames.
-                    foreach (ObjectId oid in psr.Value.GetObjectIds())
+                    // Only polylines are selected, and a drawing without any has no frames. Only
+                    // closed four-vertex ones that pass IsFrame are kept as frames.
+                    foreach (ObjectId oid in psr.Status == PromptStatus.OK ? psr.Value.GetObjectIds() : new ObjectId[0])
                     {
                         Polyline polyline = (Polyline)trans.GetObject(oid, OpenMode.ForRead);
                         if (polyline.Closed)
@@ -291,7 +291,7 @@ namespace syteria
                                 Point3d ptMax = polylines[i].GeometricExtents.MinPoint.Add(new Vector3d(dWidth * rt.maxScaleX, dHeight * rt.maxScaleY, 0));
                                 //创建过滤器，过滤器可以保存查询文字的条件
                                 TypedValue[] tvs = new TypedValue[1] {
-                                    new TypedValue((int)DxfCode.Start,"<or")
+                                    new TypedValue((int)DxfCode.Start,"TEXT,MTEXT")
                                 };
                                 SelectionFilter filter = new SelectionFilter(tvs);
                                 //保存是否有结果
@@ -460,10 +460,9 @@ namespace syteria
                             }
                             lobj.Add(d);
                         }
-                        catch (Autodesk.AutoCAD.Runtime.Exception ex)
+                        catch (System.Exception ex)
                         {
-                            // Only AutoCAD runtime errors are caught here. The alert is shown and
-                            // processing continues with the next frame.
+                            // The alert is shown and processing continues with the next frame.
                             Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog(ex.ToString());
                         }
                     }
@@ -487,7 +486,10 @@ namespace syteria
                     trans.Commit();
                 }
             }
-            catch { }
+            catch (System.Exception ex)
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog(ex.ToString());
+            }
         }
     }
 }

@@ -56,6 +56,11 @@ namespace syteria
                     getBoun(blockReference, ptbase.Add(br.Position.GetAsVector()), ref dminx, ref dminy, ref dmaxy);
                 }
             }
+            // The exploded copies are in no database, so they are freed here.
+            foreach (DBObject item in dbObjectCollection)
+            {
+                item.Dispose();
+            }
         }
     }
 }

@@ -118,6 +118,8 @@ namespace syteria
 
             MemoryStream memory = new MemoryStream();
             bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
+            // The image reads the stream from its current position, so it is rewound first.
+            memory.Position = 0;
             BitmapImage bitmapimage = new BitmapImage();
             bitmapimage.BeginInit();
             bitmapimage.StreamSource = memory;

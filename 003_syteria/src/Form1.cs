@@ -602,6 +602,8 @@ namespace syteria
                             maxY = extents.Value.MaxPoint.Y;
                         }
                     }
+                    // The exploded copy is in no database, so it is freed here.
+                    ent.Dispose();
                 }
 
                 width = (maxX - minX) / blockRef.ScaleFactors.X;

@@ -35,12 +35,15 @@ namespace syteria
         {
             // Indices follow the order of the cbImage items. Any other index, such as -1, leaves
             // the picture unchanged.
+            // The picture replaced is disposed, which frees its file.
             if (cbImage.SelectedIndex == 0)
             {
+                this.pbIns.Image?.Dispose();
                 this.pbIns.Image = System.Drawing.Image.FromFile(yesAgainFaker + "helpb.png");
             }
             else if (cbImage.SelectedIndex == 1)
             {
+                this.pbIns.Image?.Dispose();
                 this.pbIns.Image = System.Drawing.Image.FromFile(yesAgainFaker + "helpc.png");
             }
         }

@@ -351,13 +351,17 @@ namespace syteria
                         // such as the layout settings.
                         AcadDocument doc = (AcadDocument)acad.Documents.Open(path, true, System.Reflection.Missing.Value);
                         code = item.SubItems[4].Text;
-                        if (printWork(doc, txtFile.Text, printCopy, code))
+                        bool printed = printWork(doc, txtFile.Text, printCopy, code);
+                        if (printed)
                         {
                             item.SubItems[2].Text = "已打印";
                         }
                         doc.Close(false, System.Reflection.Missing.Value);
-                        // The drawing file is deleted whether or not the plot succeeded.
-                        File.Delete(path);
+                        // Only a printed drawing file is deleted; a failed one stays for another run.
+                        if (printed)
+                        {
+                            File.Delete(path);
+                        }
 
                     }
                 }
@@ -375,7 +379,7 @@ namespace syteria
                     if (node != null)
                     {
                         node.Attributes["devName"].Value = cbxDevice.Items[cbxDevice.SelectedIndex].ToString();
-                        node.Attributes["canonicalMediaNameZhi"].Value = cbxZhi.Items[cbxZhi.SelectedIndex] + "";
+                        node.Attributes["canonicalMediaNameZhi"].Value = cbxZhi.Text;
                         if (rbtnHeng.Checked == true)
                         {
                             node.Attributes["autoRotation"].Value = "no";
@@ -402,9 +406,9 @@ namespace syteria
                 Thread.Sleep(1000);
                 this.Close();
             }
-            catch
+            catch (Exception ex)
             {
-               
+                MessageBox.Show(ex.Message);
             }
         }
         string dbxZhi;

@@ -58,7 +58,7 @@ namespace syteria
                 // Setting the index fires comboBox_printers_SelectedIndexChanged, which refills
                 // the paper sizes. curSelClientId is still empty here, so the first paper size is
                 // chosen. With no plot devices this line throws, and the catch skips restoring the
-                // saved settings.
+                // saved settings. The list is filled again once curSelClientId is read.
                 comboBox_printers.SelectedIndex = 0;
 
                 string XmlPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -77,6 +77,7 @@ namespace syteria
                         // The clientid attribute holds the last paper size, not a client.
                         // comboBox_printers_SelectedIndexChanged uses it to reselect that size.
                         curSelClientId = nd_sel.Attributes["clientid"].Value;
+                        comboBox_printers_SelectedIndexChanged(comboBox_printers, EventArgs.Empty);
                         if (prExist != null && prExist != "")
                         {
                             for (int i = 0; i < comboBox_printers.Items.Count; i++)
@@ -321,9 +322,9 @@ namespace syteria
                     Bitmap bitmap = CreateDimensionalCode(strCodeText);
                     // Column 6 is the folder and column 3 the file name with extension.
                     string strFilePath = lv.SubItems[6].Text + @"\" + lv.SubItems[3].Text;
-                    // Rows whose drawing file does not exist are skipped without changing their
-                    // status.
-                    if (System.IO.File.Exists(strFilePath))
+                    // Rows whose QR code cannot be made or whose drawing file does not exist are
+                    // skipped without changing their status.
+                    if (bitmap != null && System.IO.File.Exists(strFilePath))
                     {
                         // Assumes a four-character extension such as ".dwg": "D:\dw\A1.dwg"
                         // becomes "D:\dw\A1_QrCode.Bmp", next to the drawing.
@@ -333,20 +334,30 @@ namespace syteria
                         // file.
                         bitmap.Save(strNewFilePath, System.Drawing.Imaging.ImageFormat.Bmp);
 
-                        // The drawing opens read-only and is closed without saving at line 293, so
-                        // the inserted QR code reaches only the plot or BMP and the .dwg file on
-                        // disk is left unchanged. InsertImgInMs works on MdiActiveDocument, so it
-                        // relies on this drawing having become the active document.
+                        // The drawing opens read-only and is closed without saving below, also
+                        // when stamping throws, so the inserted QR code reaches only the plot or
+                        // BMP and the .dwg file on disk is left unchanged. InsertImgInMs works on
+                        // MdiActiveDocument, so it relies on this drawing having become the active
+                        // document.
                         Autodesk.AutoCAD.Interop.AcadDocument acadDoc = acadApp.Documents.Open(strFilePath, true);
-                        acadApp.ZoomExtents();
-                        InsertImgInMs(strNewFilePath);
-                        if (jbPrint(acadDoc, textBox_savePath.Text, iCopyCount, lv.SubItems[4].Text, strCodeText) == true)
+                        try
                         {
-                            // Status changes only when the plot reports success.
-                            lv.SubItems[2].Text = "вбДђ";
+                            acadApp.ZoomExtents();
+                            InsertImgInMs(strNewFilePath);
+                            if (jbPrint(acadDoc, textBox_savePath.Text, iCopyCount, lv.SubItems[4].Text, strCodeText) == true)
+                            {
+                                // Status changes only when the plot reports success.
+                                lv.SubItems[2].Text = "вбДђ";
+                            }
                         }
-
-                        acadDoc.Close(false, Type.Missing);
+                        finally
+                        {
+                            acadDoc.Close(false, Type.Missing);
+                        }
+                    }
+                    if (bitmap != null)
+                    {
+                        bitmap.Dispose();
                     }
                 }
                 string path2 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -385,9 +396,11 @@ namespace syteria
 
                 Thread.Sleep(1000);
                 this.Close();
+                return;
             }
-            catch
+            catch (System.Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
             this.Show();
         }
@@ -552,7 +565,6 @@ namespace syteria
                         foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId Ids in acBlkTblRec)
                         {
                             Autodesk.AutoCAD.DatabaseServices.Entity eacAllEntity = (Autodesk.AutoCAD.DatabaseServices.Entity)acTrans.GetObject(Ids, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
-                            Extents3d ex3 = eacAllEntity.GeometricExtents;
                             // Erased, hidden, dimension and leader entities do not count toward
                             // the drawing's bounds.
                             if (eacAllEntity.IsErased == true || eacAllEntity.Visible == false || eacAllEntity is Dimension || eacAllEntity is Leader)

@@ -260,7 +260,8 @@ namespace syteria
                         {
                                 string tmpStr1 = "";
                                 tmpQueue.Enqueue("{");
-                                while ((tmpStr1 = stack.Peek()) != "{")
+                                // The stacked text runs to its ';', like a format code.
+                                while (stack.Count > 0 && (tmpStr1 = stack.Peek()) != ";")
                                 {
                                     // The stacking separator '^', plain or escaped, becomes "}{",
                                     // which divides the two halves into separate brace groups.
@@ -337,7 +338,7 @@ namespace syteria
                 // The timeout is 1000 ms. Every exception inside the try is caught, so a slow or
                 // failed request never reaches the caller.
                 request.Timeout = 1000;
-                request.Method = "string";
+                request.Method = "GET";
                 request.ContentType = "application/json";
                 var respon = request.GetResponse() as System.Net.HttpWebResponse;
                 var stream = respon.GetResponseStream();

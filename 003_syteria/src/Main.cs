@@ -27,8 +27,9 @@ namespace syteria
                     AddMenu();
                 }
                 catch { }
-                Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
-                ed.WriteMessage("\nDung lenh IMEABOUT de biet thong tin them ve chuong trinh");
+                // With no drawing open there is no command line to write to.
+                Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument?.Editor;
+                ed?.WriteMessage("\nDung lenh IMEABOUT de biet thong tin them ve chuong trinh");
             }
             else
             {

@@ -64,8 +64,8 @@ namespace syteria
                     // frames.
                     PromptSelectionResult discission = ed.SelectAll(filter);
                     // Only closed four-vertex polylines that form a rectangle are treated as
-                    // candidate frames.
-                    foreach (ObjectId entIds in discission.Value.GetObjectIds())
+                    // candidate frames. A drawing with no polylines has none.
+                    foreach (ObjectId entIds in discission.Status == PromptStatus.OK ? discission.Value.GetObjectIds() : new ObjectId[0])
                     {
                         Polyline line = transaction.GetObject(entIds, OpenMode.ForRead) as Polyline;
                         if (line.Closed)
@@ -128,6 +128,8 @@ namespace syteria
                     int paperOtherCnt = 0;
                     double tol = 0.05;
 
+                    // PaperIndex numbers the title blocks across all frames.
+                    int attributeCount = 1;
                     ProgressMeter progressMeter = new ProgressMeter();
                     progressMeter.Start("processing");
                     progressMeter.SetLimit(list.Count);
@@ -214,7 +216,6 @@ namespace syteria
                                 }
                             }
 
-                            int attributeCount = 1;
                             XmlElement data = xmlDoc.CreateElement("PreviewPaperData");
                             bool hasData = false;
                             foreach (ObjectId id in objectIdCollection)
@@ -327,7 +328,7 @@ namespace syteria
                                 database2.SaveAs(fileName, DwgVersion.AC1021);
                             }
                         }
-                        catch (Exception ex)
+                        catch (System.Exception ex)
                         {
                             Application.ShowAlertDialog(ex.ToString());
                         }
@@ -345,9 +346,10 @@ namespace syteria
                     transaction.Commit();
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
                 // 도면틀 분리 작업이 실패하였습니다.
+                Application.ShowAlertDialog(ex.ToString());
             }
         }
     }

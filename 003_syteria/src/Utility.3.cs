@@ -56,7 +56,7 @@ namespace syteria
                     TypedValue[] TvFilter = { new TypedValue((int)DxfCode.Start, "LWPOLYLINE") };
                     SelectionFilter Sfilter = new SelectionFilter(TvFilter);
                     PromptSelectionResult Psr = ed.SelectAll(Sfilter);
-                    foreach (ObjectId obj in Psr.Value.GetObjectIds())
+                    foreach (ObjectId obj in Psr.Status == PromptStatus.OK ? Psr.Value.GetObjectIds() : new ObjectId[0])
                     { 
                         Polyline polyLine = (Polyline)acTrans.GetObject(obj, OpenMode.ForRead);
                         if (polyLine.Closed && polyLine.NumberOfVertices == 4)
@@ -193,7 +193,8 @@ namespace syteria
                                         pic.SetAttribute("position", postion.ToString());
                                         postion++;
 
-                                        drawingInfo treatment = new drawingInfo();
+                                        // The title block fills the frame's own row.
+                                        drawingInfo treatment = treatment_w;
                                         treatment.dID = drawings.Count + 1;
                                         treatment.dSize = size;
 
@@ -253,7 +254,7 @@ namespace syteria
                                             pic.SetAttribute(treat.imeName, mText.Contents);
                                             containFlag = true;
                                             content = CoordinateConverter.GetMTextContents2(mText.Contents);
-                                            drawXmlContent += "|" + content;
+                                            drawXmlContent += "," + content;
                                         }
                                         else if (entity is DBText)
                                         {
@@ -262,13 +263,11 @@ namespace syteria
                                             pic.SetAttribute(treat.imeName, mText.TextString);
                                             containFlag = true;
                                             content = mText.TextString;
-                                            drawXmlContent += "|" + content;
+                                            drawXmlContent += "," + content;
                                         }
                                         switch (treat.imeName)//处理置入drawings中的特定值
                                         {
                                             case "图名":
-                                                treatment_w.drawingNumber = content;
-                                                break;
                                             case "工程名称":
                                                 treatment_w.drawingName = content;
                                                 break;
@@ -288,10 +287,10 @@ namespace syteria
                                 if (!containFlag)
                                 {
                                     drawingDetails = drawingDetails + treat.textContent + "--无--";
-                                    drawXmlContent += "|";
+                                    drawXmlContent += ",";
                                 }
                             }
-                            drawXmlContent = drawXmlContent.StartsWith("|") ? drawXmlContent.Substring(1) : drawXmlContent;//去掉第一个开始的竖线
+                            drawXmlContent = drawXmlContent.StartsWith(",") ? drawXmlContent.Substring(1) : drawXmlContent;//去掉第一个开始的逗号
 
                             root.AppendChild(pic);//置入xml对象中
 
@@ -299,7 +298,8 @@ namespace syteria
                             string filename = file.Name.Substring(0, file.Name.Length - 4);
                             if (iscustomer)
                             {
-                                filename = drawXmlContent + ".dwg";
+                                // Characters not allowed in file names become '_'.
+                                filename = string.Join("_", drawXmlContent.Split(System.IO.Path.GetInvalidFileNameChars())) + ".dwg";
                             }
                             else
                             {
@@ -335,10 +335,14 @@ namespace syteria
                                 db2.SaveAs(filename, DwgVersion.Current);
                             }
 
-                            drawings.Add(treatment_w);
+                            // A frame with a title block already has its row.
+                            if (!drawings.Contains(treatment_w))
+                            {
+                                drawings.Add(treatment_w);
+                            }
 
                         }
-                        catch (Autodesk.AutoCAD.Runtime.Exception ex)
+                        catch (System.Exception ex)
                         {
                             Application.ShowAlertDialog(ex.ToString());
                         }
@@ -354,7 +358,10 @@ namespace syteria
                     acTrans.Commit();
                 }
             }
-            catch { }
+            catch (System.Exception ex)
+            {
+                Application.ShowAlertDialog(ex.ToString());
+            }
         }
     }
 }

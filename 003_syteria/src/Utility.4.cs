@@ -63,9 +63,8 @@ namespace syteria
                     TypedValue[] filterlist = new TypedValue[] { new TypedValue(0, "LWPOLYLINE")};
                     SelectionFilter filter = new SelectionFilter(filterlist);
                     PromptSelectionResult selres = ed.SelectAll(filter);
-                    // When SelectAll finds nothing, Value can be null, and this call then throws
-                    // into the outer catch, which swallows the error silently.
-                    foreach (ObjectId iddocand in selres.Value.GetObjectIds())
+                    // When SelectAll finds nothing, Value is null and there are no candidates.
+                    foreach (ObjectId iddocand in selres.Status == PromptStatus.OK ? selres.Value.GetObjectIds() : new ObjectId[0])
                     {
                         Polyline py = (Polyline)trans.GetObject(iddocand, OpenMode.ForRead);
                         // Only closed four-vertex polylines that GetWidthAndHeightR17 accepts are
@@ -194,7 +193,7 @@ namespace syteria
                             plyscount = plyscount + 1;
                             
                             // bw takes the next number before the title-block entry is added, so
-                            // the two share a dID.
+                            // the two share a dID and bw is listed only when no entry was added.
                             bw.dID = drawings.Count + 1;
                             ObjectIdCollection collection = new ObjectIdCollection();
                             /*选择多义线*/
@@ -245,9 +244,12 @@ namespace syteria
                                             // checks below; the sstAttrsMatch lookups still use
                                             // the raw tag.
                                             string tag = theAttRef.Tag.Replace("<", "").Replace(">", "");
-                                            // The indexer on SortedList throws when a tag has no
-                                            // entry in sstAttrsMatch. The catch below then shows
-                                            // an alert, and no file is written for this sheet.
+                                            // A tag with no entry in sstAttrsMatch is skipped, as
+                                            // the indexer would throw for it.
+                                            if (!sstAttrsMatch.ContainsKey(theAttRef.Tag))
+                                            {
+                                                continue;
+                                            }
                                             if (sstAttrsMatch[theAttRef.Tag] == "dno")
                                             {
                                                 drawing.drawingNumber = theAttRef.TextString;
@@ -411,9 +413,13 @@ namespace syteria
                                     newdb.Dispose();
                                 }
                             }
-                            drawings.Add(bw);
+                            // A sheet whose title block was read already has its row.
+                            if (drawings.Count < bw.dID)
+                            {
+                                drawings.Add(bw);
+                            }
                         }
-                        catch (Exception e)
+                        catch (System.Exception e)
                         {
                             Application.ShowAlertDialog(e.ToString());
                             
@@ -440,8 +446,9 @@ namespace syteria
                 }
                     
             }
-            catch
+            catch (System.Exception e)
             {
+                Application.ShowAlertDialog(e.ToString());
             }
         }
     }

@@ -57,11 +57,11 @@ namespace syteria
                     fltlist[0] = new TypedValue(0, "LINE");
                     SelectionFilter filter = new SelectionFilter(fltlist);
                     // Starts from every LINE in the drawing; a frame made from polylines is never
-                    // found.
+                    // found, and a drawing with no lines has none.
                     PromptSelectionResult psr = edt.SelectAll(filter);
                     List<ObjectId> selids = new List<ObjectId>();
                     List<RecPolyline> datas = new List<RecPolyline>();
-                    foreach (ObjectId objid in psr.Value.GetObjectIds())
+                    foreach (ObjectId objid in psr.Status == PromptStatus.OK ? psr.Value.GetObjectIds() : new ObjectId[0])
                     {
                         if (selids.Contains(objid))
                             continue;
@@ -475,7 +475,7 @@ namespace syteria
                                 newdatabase.SaveAs(sname, DwgVersion.AC1021);
                             }
                         }
-                        catch (Autodesk.AutoCAD.Runtime.Exception ex)
+                        catch (System.Exception ex)
                         {
                             Application.ShowAlertDialog(ex.ToString());
                         }
@@ -495,8 +495,9 @@ namespace syteria
                     transaction.Commit();
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                Application.ShowAlertDialog(ex.ToString());
             }
         }
     }

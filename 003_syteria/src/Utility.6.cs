@@ -62,8 +62,9 @@ namespace syteria
                     List<ObjectId> _selectionojid = new List<ObjectId>();
                     List<RecPolyline> _RecPolylines = new List<RecPolyline>();
                     int _lineCount = 0;
-                    // _lineCount is incremented but never read anywhere below.
-                    foreach (ObjectId _id in psr.Value.GetObjectIds())
+                    // _lineCount is incremented but never read anywhere below. A drawing with no
+                    // lines has no frames.
+                    foreach (ObjectId _id in psr.Status == PromptStatus.OK ? psr.Value.GetObjectIds() : new ObjectId[0])
                     {
                         _lineCount++;
                         // Lines already used as an edge of a found frame are not tried again as a
@@ -543,7 +544,7 @@ namespace syteria
 
                             _titleList.Add(_titleEnt);
                         }
-                        catch (Autodesk.AutoCAD.Runtime.Exception e)
+                        catch (System.Exception e)
                         {
                             Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(e.ToString());
                         }
@@ -569,8 +570,9 @@ namespace syteria
 
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(e.ToString());
             }
         }
     }

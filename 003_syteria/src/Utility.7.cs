@@ -57,8 +57,9 @@ namespace syteria
                     List<RecPolyline> pls = new List<RecPolyline>();
                     int lineTotal = 0;
                     // Every LINE in the drawing is a candidate first edge for a rectangular frame.
-                    // Frames drawn as polylines are not found here.
-                    foreach (ObjectId oIdLineOne in psrLine.Value.GetObjectIds())
+                    // Frames drawn as polylines are not found here, nor any in a drawing without
+                    // lines.
+                    foreach (ObjectId oIdLineOne in psrLine.Status == PromptStatus.OK ? psrLine.Value.GetObjectIds() : new ObjectId[0])
                     {
                         lineTotal++;
                         if (!isUsePolyline.Contains(oIdLineOne))
@@ -433,9 +434,12 @@ namespace syteria
                                             // The tag is stripped of the configured separator
                                             // characters before the prefix matching below. The
                                             // sstAttrsMatch lookups use the raw tag instead, and
-                                            // the indexer throws KeyNotFoundException for any tag
-                                            // that is not in the map.
+                                            // a tag that is not in the map is skipped.
                                             string attributeTag = oEnt.Tag.Replace(Constants.TagNumberSplit, "").Replace(Constants.TagCnSplit, "");
+                                            if (!sstAttrsMatch.ContainsKey(oEnt.Tag))
+                                            {
+                                                continue;
+                                            }
                                             if (sstAttrsMatch[oEnt.Tag] == Constants.DrawingNumberKey)
                                             {
                                                 dTwo.drawingNumber = oEnt.TextString;
@@ -592,9 +596,13 @@ namespace syteria
                                 db.Wblock(destDb, p_objCol, pls[i].pmin, DuplicateRecordCloning.Ignore);
                                 destDb.SaveAs(newFileName, DwgVersion.Current);
                             }
-                            dList.Add(dOne);
+                            // A frame whose title block was read already has its row.
+                            if (dList.Count < dOne.dID)
+                            {
+                                dList.Add(dOne);
+                            }
                         }
-                        catch (Autodesk.AutoCAD.Runtime.Exception exp)
+                        catch (System.Exception exp)
                         {
                             Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(exp.ToString());
                         }
@@ -606,7 +614,7 @@ namespace syteria
                         WriteToExcel(fpath, dList);
                     }
                     string exMsg = "";
-                    exMsg = "\n图幅: A0 数量: " + a0_num + " A1 数量: " + a1_num + " A2 数量: " + a2_num + " A3 数量: " + a3_num + " A4 数量: " + a4_num + " 其他数量: " + number + "\n";
+                    exMsg = "\n图幅: A0 数量: " + a0_num + " A1 数量: " + a1_num + " A2 数量: " + a2_num + " A3 数量: " + a3_num + " A4 数量: " + a4_num + " 其他数量: " + an_num + "\n";
                     ed.WriteMessage(exMsg);
                     ed.UpdateScreen();
                     // Nothing in model space is changed, so the commit only closes the read
@@ -614,9 +622,9 @@ namespace syteria
                     trnSave.Commit();
                 }
             }
-            catch
+            catch (System.Exception exp)
             {
-
+                Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(exp.ToString());
             }
 
         }

@@ -479,7 +479,8 @@ namespace syteria
                         }
 
                     }
-
+                    // The exploded copy is in no database, so it is freed here.
+                    obj.Dispose();
                 }
                 // With no curves, the bounds keep their start values and MinValue − MaxValue
                 // overflows to negative infinity, which matches no sheet. A negative (mirrored)

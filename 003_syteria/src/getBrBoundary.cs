@@ -51,6 +51,11 @@ namespace syteria
                     }
                 }
             }
+            // The exploded copies are in no database, so they are freed here.
+            foreach (DBObject db in dbs)
+            {
+                db.Dispose();
+            }
         }
     }
 }

@@ -246,6 +246,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Erase() { IsErased = true; }
         public void UpgradeOpen() { }
+        public void Dispose() { }
     }
 
     /// <summary>Named records, names compared without case.</summary>

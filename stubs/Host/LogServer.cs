@@ -1,5 +1,6 @@
 // Stand-in for the usage-log server (not the real one): a tiny HTTP server on this machine. It takes
-// requests of any method, also in proxy form, records each id and seconds, and answers {"Result":"OK"}.
+// GET requests, also in proxy form, records each id and seconds, and answers {"Result":"OK"}; other
+// methods are refused.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +40,12 @@ namespace AcadHost
                         string requestLine = reader.ReadLine() ?? "";
                         while (!string.IsNullOrEmpty(reader.ReadLine())) { }
                         string[] parts = requestLine.Split(' ');
+                        if (parts[0] != "GET")
+                        {
+                            byte[] refused = Encoding.ASCII.GetBytes("HTTP/1.1 405 Method Not Allowed\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                            stream.Write(refused, 0, refused.Length);
+                            continue;
+                        }
                         string target = parts.Length > 1 ? parts[1] : "";
                         string id = "", seconds = "";
                         int q = target.IndexOf('?');

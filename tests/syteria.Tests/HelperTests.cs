@@ -13,7 +13,8 @@ namespace syteria.Tests
         [InlineData("{abc}def{g{h}i}", "abcdefghi")]                       // groups in braces
         [InlineData(@"a\{b\}c\\d", @"a{b}c\d")]                            // escaped characters
         [InlineData(@"\U+4E2D", "U+4E2D")]                                 // \U codes pass through
-        [InlineData(@"x\S1\^2;y", "x{1{2;y}")]                             // stacking
+        [InlineData(@"x\S1/2;y", "x{1/2}y")]                               // stacking ends at ';'
+        [InlineData(@"x\S", "x{}")]                                        // stacking at the end
         [InlineData(@"{\C1;red} \H2.5x;big \fArial|b1;bold\Q15;", "red big bold")] // format codes end at ';'
         public void MTextContentsFollowTheCodesRules(string contents, string text)
         {

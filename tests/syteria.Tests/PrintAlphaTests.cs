@@ -50,7 +50,7 @@ namespace syteria.Tests
         }
 
         [Fact]
-        public void FormPrintAlphaSendsTheListToAPrinterWithItsCopiesAndSavesDeviceCopiesAndAnEmptyPath()
+        public void FormPrintAlphaSendsTheListToAPrinterWithItsCopiesAndSavesItsSettingsWithAnEmptyPath()
         {
             using (Cad cad = new Cad())
             {
@@ -68,13 +68,13 @@ namespace syteria.Tests
                     Assert.Equal(new[] { string.Join("\t", "PLOT", Printer, A3, "ac0degrees", "2", cad.Folder + "\\s1.dwg") }, Session.Spool);
                     Assert.False(File.Exists(sheet));
                     XElement saved = XElement.Parse(log.Text);
-                    Assert.Equal(new[] { Printer, A4, "垂直", "2", "" }, new[] { "cbPlotDev_item", "cbPaper_item", "radioButtonTiled", "copynum", "sPath" }.Select(a => (string)saved.Attribute(a)));
+                    Assert.Equal(new[] { Printer, A3, "横向", "2", "" }, new[] { "cbPlotDev_item", "cbPaper_item", "radioButtonTiled", "copynum", "sPath" }.Select(a => (string)saved.Attribute(a)));
                 }
             }
         }
 
         [Fact]
-        public void FormPrintAlphaAsksForAFolderForAFileDeviceAndANumberOfCopiesForAPrinterAndPlotsNothingWithout()
+        public void FormPrintAlphaAsksForAFolderAndANumberOfCopiesAndKeepsADrawingThatFailedToPlot()
         {
             using (Cad cad = new Cad())
             {
@@ -89,6 +89,9 @@ namespace syteria.Tests
                         Ui.Get<ComboBox>(form, "cbPlotDev").SelectedItem = Printer;
                         Ui.Get<TextBox>(form, "tbNum").Text = "two";
                         Ui.WhenMessage(m => messages[1] = m);
+                        Ui.Get<Button>(form, "btnOK").PerformClick();
+                        Ui.Get<ComboBox>(form, "cbPlotDev").SelectedItem = Png;
+                        Ui.Get<TextBox>(form, "tbOutFilesPath").Text = Path.Combine(cad.Folder, "missing");
                         Ui.Get<Button>(form, "btnOK").PerformClick();
                     });
                     Assert.Equal(new[] { "请选择保存文件路径！", "打印份数必须为数字！" }, messages);

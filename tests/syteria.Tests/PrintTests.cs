@@ -75,13 +75,14 @@ namespace syteria.Tests
         }
 
         [Fact]
-        public void FormPrintAsksForAPdfFolderAndAWholeCopyCountAndPlotsNothingWithout()
+        public void FormPrintAsksForAPdfFolderAndAWholeCopyCountKeepsADrawingThatFailedToPlotAndReportsOneThatDoesNotOpen()
         {
             using (Cad cad = new Cad())
             {
                 string dw = cad.NewFolder("dw");
                 string sheet = Cad.Drawing(dw, "s1.dwg", "INSERT A3框 0 0 1 1");
-                using (new UserFile(Config(Pdf, A3, "no", "1", "", Row("Sheet 1", "s1.dwg", "R1", dw)), "SyteRia", "Config.xml"))
+                File.WriteAllText(Path.Combine(dw, "bad.dwg"), "not a drawing");
+                using (new UserFile(Config(Pdf, A3, "no", "1", "", Row("Sheet 1", "s1.dwg", "R1", dw), Row("Sheet 2", "bad.dwg", "R2", dw)), "SyteRia", "Config.xml"))
                 {
                     List<string> messages = new List<string>();
                     Ui.Run(() =>
@@ -95,10 +96,14 @@ namespace syteria.Tests
                             Ui.Get<TextBox>(form, "txtCount").Text = "two";
                             Ui.WhenMessage(messages.Add);
                             Ui.Get<Button>(form, "btnOk").PerformClick();
+                            Ui.Get<ComboBox>(form, "cbxDevice").SelectedItem = Pdf;
+                            Ui.Get<TextBox>(form, "txtFile").Text = Path.Combine(cad.Folder, "missing");
+                            Ui.WhenMessage(messages.Add);
+                            Ui.Get<Button>(form, "btnOk").PerformClick();
                             form.Close();
                         });
                     });
-                    Assert.Equal(new[] { "请选择PDF保存路径", "打印份数必须为整数" }, messages);
+                    Assert.Equal(new[] { "请选择PDF保存路径", "打印份数必须为整数", "eBadDwgFile: " + dw + "\\bad.dwg line 1: the first line must be \"SYTERIA-DRAWING 1\"" }, messages);
                     Assert.True(File.Exists(sheet));
                     Assert.Empty(Session.Spool);
                 }
@@ -138,6 +143,34 @@ namespace syteria.Tests
                     Assert.Equal(new[] { "IMAGEDEF\tiame_img0\told.bmp", "IMAGEDEF\tiame_img1\t" + dw + "\\d1_QrCode.Bmp", "IMAGE\tiame_img1\t10\t1386\t99\t0\t0\t99" },
                         plot.Where(l => l.StartsWith("IMAGE")));
                     Assert.False(Directory.Exists(dw));
+                }
+            }
+        }
+
+        [Fact]
+        public void FormTPFPrintSkipsARowWithTooLongAQrCodeStampsADrawingWithAnEmptyBlockAndClosesWhenDone()
+        {
+            using (Cad cad = new Cad())
+            {
+                string dw = cad.NewFolder("dw"), bmp = cad.NewFolder("bmp");
+                Cad.Drawing(dw, "d1.dwg", "INSERT A3框 0 0 1 1");
+                Cad.Drawing(dw, "d2.dwg", "BLOCK 空", "ENDBLOCK", "INSERT 空 0 0 1 1", "INSERT A3框 0 0 1 1");
+                using (new UserFile(PrintList(dw, Item("I-1", "d1.dwg", "Pump", new string('Q', 200)), Item("I-2", "d2.dwg", "Valve", "QR-0002")), "IaMe_PrintConfig.xml"))
+                {
+                    FormTPFPrint form = null;
+                    Ui.Run(() =>
+                    {
+                        form = new FormTPFPrint();
+                        ShowDialog(form, () =>
+                        {
+                            Ui.Get<ComboBox>(form, "comboBox_printers").SelectedItem = Bmp;
+                            Ui.Get<TextBox>(form, "textBox_savePath").Text = bmp;
+                            Ui.Get<Button>(form, "btnPrint").PerformClick();
+                        });
+                    });
+                    Assert.Equal("1 I-1 " + Pending + "|2 I-2 " + Printed, Ui.Run(() => Rows(Ui.Get<ListView>(form, "listView1"))));
+                    Assert.Equal(new[] { "Valve_QR-0002.bmp" }, Directory.GetFiles(bmp).Select(Path.GetFileName));
+                    Assert.False(Ui.Run(() => form.Visible));
                 }
             }
         }

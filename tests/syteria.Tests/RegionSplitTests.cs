@@ -47,19 +47,37 @@ namespace syteria.Tests
                 "PLINE 0 2000 0 2210 0 2210 297 2000 297"))
             {
                 string list = Path.Combine(cad.Folder, "list.xlsx");
-                var files = Split(cad, Utility.syteriaspls, Regions("图名", "工程名称", "比例", "甲方"), Regions("图名"), list);
+                var files = Split(cad, Utility.syteriaspls, Regions("图名", "工程名称", "比例", "甲方"), Regions("图名", "工程名称", "比例"), list);
 
                 Assert.Equal(new[] { "plan_A3_1.dwg", "plan_A4_1.dwg" }, files.sized);
-                Assert.Equal(new[] { "A-101.dwg", "B-201.dwg" }, files.named);
+                Assert.Equal(new[] { "A-101,一号楼,1_100.dwg", "B-201,,.dwg" }, files.named);
                 Assert.Contains("T-01", files.first);
                 Assert.DoesNotContain("B-201", files.first);
                 Assert.Contains("A0:0,A1:0,A2:0,A3:1,A4竖:1,共2个图纸尺寸", cad.Output);
                 Assert.Equal(new[]
                 {
-                    new object[] { 1d, "T-01", "总图", "1:50", null, null, null, null, null },
-                    new object[] { 1d, "A-101", "一号楼", null, null, "1/100", null, null, "甲公司" },
-                    new object[] { 3d, "B-201", null, null, null, null, null, null, null },
+                    new object[] { 1d, "T-01", "一号楼", "1:50", null, "1/100", null, null, "甲公司" },
+                    new object[] { 2d, null, "B-201", null, null, null, null, null, null },
                 }, SplitTests.Rows(list, 9));
+            }
+        }
+
+        [Fact]
+        public void BothSplittersCountNoFramesInAnEmptyDrawingAndReportASheetListThatCannotBeWritten()
+        {
+            using (Cad cad = new Cad())
+            {
+                Ui.Run(() => Utility.syteriaspls("", cad.Folder, false, Regions()));
+                Ui.Run(() => Utility.syteriaslns("", cad.Folder, false, Regions()));
+                Assert.Contains("共0个图纸尺寸", cad.Output);
+                Assert.Contains("=>总数0", cad.Output);
+            }
+            using (Cad cad = new Cad("PLINE 1 0 0 420 0 420 297 0 297", "LINE 1000 0 1420 0", "LINE 1420 0 1420 297", "LINE 1420 297 1000 297", "LINE 1000 297 1000 0"))
+            {
+                string list = Path.Combine(cad.Folder, "missing", "list.xlsx");
+                Ui.Run(() => Utility.syteriaspls(list, cad.Folder, false, Regions()));
+                Ui.Run(() => Utility.syteriaslns(list, cad.Folder, false, Regions()));
+                Assert.Equal(2, AcadStandIn.Session.Alerts.Count(a => a.Contains("list.xlsx")));
             }
         }
 

@@ -176,6 +176,25 @@ namespace syteria.Tests
         }
 
         [Fact]
+        public void SplineAndLineModesCountNoFramesInAnEmptyDrawingAndReportASheetListThatCannotBeWritten()
+        {
+            using (Cad cad = new Cad())
+            {
+                string output = cad.NewFolder("out");
+                Split("radioSplines", output, "");
+                Split("radioLines", output, "");
+                Assert.Contains("전체: 0\n", cad.Output);
+                Assert.Contains("总共有0张", cad.Output);
+            }
+            using (Cad cad = new Cad("BLOCK A-1", "PLINE 1 0 0 200 0 200 60 0 60", "ENDBLOCK", "PLINE 1 0 0 420 0 420 297 0 297", "INSERT A-1 200 20 1 1"))
+            {
+                string output = Directory.CreateDirectory(Path.Combine(cad.Folder, "out", "추가도면")).Parent.FullName;
+                Split("radioSplines", output, Path.Combine(cad.Folder, "missing", "list.xlsx"));
+                Assert.Contains("list.xlsx", Assert.Single(Session.Alerts));
+            }
+        }
+
+        [Fact]
         public void LineModeFindsFramesDrawnAsFourLines()
         {
             using (Cad cad = new Cad(
